@@ -63,7 +63,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                     }
                 }
             }
-            LayerPrimitiveKdTree.CriarLayerKdTreePontosArray(colecaoPontos, colecaoSensors, true, isVisible, sensorIndex, colecaoTelemetriasPontualResumida.Legenda, indexTelemetria);
+            TelemetriaPontualResumidaLayerPontosArrayIndexDictionary[colecaoTelemetriasPontualResumida.Identidade] = LayerPrimitiveKdTree.CriarLayerKdTreePontosArray(colecaoPontos, colecaoSensors, true, isVisible, sensorIndex, colecaoTelemetriasPontualResumida.Legenda, indexTelemetria);
 
             // Update navigation if enabled
             if (NavigationMode)
@@ -159,7 +159,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                     }
                 }
             }
-            LayerPrimitiveKdTree.CriarLayerKdTreePolylineArray(colecaoPolyLine, colecaoSensors, true, isVisible, sensorIndex, colecaoTelemetriasIntermitenteResumida.Legenda, indexTelemetria);
+            TelemetriaIntermitenteResumidaLayerPolylineArrayIndexDictionary[colecaoTelemetriasIntermitenteResumida.Identidade] = LayerPrimitiveKdTree.CriarLayerKdTreePolylineArray(colecaoPolyLine, colecaoSensors, true, isVisible, sensorIndex, colecaoTelemetriasIntermitenteResumida.Legenda, indexTelemetria);
 
             // Update navigation if enabled
             if (NavigationMode)

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Solribex.Drawing.Application.Behaviors;
-using Solribex.Maquina.Cadastro.DominioCapacidade.Mensagens.ModuloBase.Dispositivos.Veiculo;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.Controladores;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarme;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinua;
@@ -60,7 +58,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
 
             // Visibility and legend come from the collection itself, so a recreated layer keeps
             // the caller's display choice.
-            LayerPrimitiveKdTree.CriarLayerKdTreePolygonResumido(polygons, sensors, true, colecaoTelemetriasContinuaResumida.Visivel, sensorIndex, colecaoTelemetriasContinuaResumida.Legenda, index);
+            TelemetriaContinuaResumidaLayerPolygonResumidoIndexDictionary[colecaoTelemetriasContinuaResumida.Identidade] = LayerPrimitiveKdTree.CriarLayerKdTreePolygonResumido(polygons, sensors, true, colecaoTelemetriasContinuaResumida.Visivel, sensorIndex, colecaoTelemetriasContinuaResumida.Legenda, index);
 
             if (NavigationMode)
                 UpdateNavigationVehiclePoint();
@@ -128,7 +126,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             if (vehicle == null)
                 return;
 
-            LayerVehicles.AddVehicle(vehicle.Status.StatusSensorPosicao.Posicao, vehicle.Status.StatusSensorPosicao.Heading);
+            VehiclesIndexDictionary[vehicle.Identidade] = LayerVehicles.AddVehicle(vehicle.Status.StatusSensorPosicao.Posicao, vehicle.Status.StatusSensorPosicao.Heading);
 
             // The UTM conversion needs the zone held by the reference position, so the zoom is
             // only re-anchored once that position exists.
@@ -299,7 +297,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
 
                 foreach (var (item1, item2) in sensorData)
                 {
-                    if (item1.IdentidadeSensor != apontamentoAlarme.IdentidadeSensor)
+                    if (item1.IdentidadeSensor != identidadeSensor)
                         continue;
 
                     sensorIndex = item2;

@@ -96,7 +96,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
         public void SetNewSensorIndexTelemetriaContinua(ColecaoTelemetriaContinua colecaoTelemetriasContinua, IdentidadeSensor identidadeSensor) {
             Requires.NotNull(colecaoTelemetriasContinua, "colecaoTelemetriasContinua");
             // Continuous sets are looked up in TelemetriaContinuaLayerPolygonIndexDictionary, and
-            // that index is applied to LayerPolyLine below.
+            // that index is applied to LayerPolygono below.
             if (!TelemetriaContinuaLayerPolygonIndexDictionary.ContainsKey(colecaoTelemetriasContinua.Identidade))
                 return;
             int propLayerIndex = TelemetriaContinuaLayerPolygonIndexDictionary[colecaoTelemetriasContinua.Identidade];
@@ -121,7 +121,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                 }
             }
 
-            ((LayerKdTreeShapes)LayerPrimitiveKdTree.LayerPolyLine[propLayerIndex]).SensorIndex = SensorIndex;
+            ((LayerKdTreeShapes)LayerPrimitiveKdTree.LayerPolygono[propLayerIndex]).SensorIndex = SensorIndex;
             InvalidateDraw();
         }
 

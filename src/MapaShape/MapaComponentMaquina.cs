@@ -4,10 +4,8 @@ using System.Collections.Immutable;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Numerics;
-using Solribex.Drawing.Application.Cores;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.ApontamentosAlarmeResumido;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasContinua;
-using Solribex.Maquina.Embarcado.Componentes.Mensagens.Mensagens.OperacaoBase.ApontamentosFinalizarAlarmeModal;
 using Solribex.Maquina.Mensagens.ModuloControlador.DispositivosAplicando.Dados;
 using Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados;
 using Solribex.Maquina.Mensagens.ModuloOperacao.ApontamentosAlarmeResumido.Dados;
@@ -93,7 +91,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                 }
             }
 
-            LayerPrimitiveKdTree.CriarLayerTelemetriaPolygonosSecaoKdTree(polygons,
+            TelemetriaContinuaLayerPolygonIndexDictionary[colecaoTelemetriaContinuaPorSecao.Identidade] = LayerPrimitiveKdTree.CriarLayerTelemetriaPolygonosSecaoKdTree(polygons,
                                                                           valueSensors,
                                                                           status,
                                                                           colecaoTelemetriaContinuaPorSecao.Visivel,
@@ -189,7 +187,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             if (positions.Any())
                 UpdateReferencePositionIfNull(positions[0]);
 
-            LayerPrimitiveKdTree.CriarLayerPontosKdTree(positions, valores, true,
+            TelemetriaPontualLayerPontosIndexDictionary[colecaoApontamentoAlarmeResumido.Identidade] = LayerPrimitiveKdTree.CriarLayerPontosKdTree(positions, valores, true,
                 idLayer, colecaoApontamentoAlarmeResumido.Visivel,
                 0, colecaoApontamentoAlarmeResumido.Legenda);
 
@@ -205,6 +203,19 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
 
         public void CriarBandeiras(ColecaoApontamentoAlarmeResumido colecaoApontamentoAlarmeResumido)
         {
+            if (colecaoApontamentoAlarmeResumido?.Alarmes == null) return;
+
+            // Each alarm record becomes a flag at its position, in place of the flags shown before.
+            Collection<Position2D> positions = new Collection<Position2D>(colecaoApontamentoAlarmeResumido.Alarmes
+                                                            .Select(t => t.Geometria).ToArray());
+
+            if (positions.Any())
+                UpdateReferencePositionIfNull(positions[0]);
+
+            LayerPrimitiveKdTree.CriarLayerBandeiras(positions, colecaoApontamentoAlarmeResumido.Visivel);
+
+            Centralize();
+            InvalidateDraw();
         }
 
         public void AddToApontamentoAlarmeResumido(
@@ -250,6 +261,13 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
 
         public void AddToBandeiras(ApontamentoAlarmeResumido apontamentoAlarmeResumido)
         {
+            if (apontamentoAlarmeResumido == null) return;
+
+            UpdateReferencePositionIfNull(apontamentoAlarmeResumido.Geometria);
+
+            LayerPrimitiveKdTree.AddToLayerBandeiras(apontamentoAlarmeResumido.Geometria);
+
+            InvalidateDraw();
         }
     }
 }
