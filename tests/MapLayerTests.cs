@@ -185,5 +185,60 @@ namespace Tests
             map.SetNewSensorIndexTelemetriaPontual(new ColecaoTelemetriaPontual { Identidade = Device("a"), Telemetrias = { new TelemetriaPontual { ColecaoValorSensor = Values(10, 90) } } }, Dose);
             Assert.Equal(0, map.LayerPrimitiveKdTree.LayerPontos[0].SensorIndex);
         }
+
+        [Fact]
+        public void AtualizarTelemetriasContinuas_SectionsOfEveryDevice_ReplaceTheMastersLayer()
+        {
+            var map = NewMap();
+            map.CriarTelemetriaContinuaPorSecao(new ColecaoTelemetriaContinua { Identidade = Device("b"), IdentidadeSensor = Dose, Legenda = BlueToRed, Telemetrias = { Continua("b", 9, 10) } });
+
+            map.AtualizarTelemetriasContinuas(new[] { Continua("a", 0, 10, 90), Continua("b", 2, 90) });
+            map.AtualizarTelemetriasContinuas(new[] { Continua("a", 0, 10, 90), Continua("b", 2, 90) });
+
+            // The new layer has no legend yet, and device b's own layer is hidden.
+            var draws = Render(map);
+            Assert.Equal(3, draws.Count);
+            Assert.DoesNotContain(draws, d => d.Color.Equals(Blue));
+        }
+
+        [Fact]
+        public void AtualizarTelemetriasIntermitentes_PolylinesOfEveryDevice_TakeTheLegendSetAfter()
+        {
+            var map = NewMap();
+            map.AtualizarTelemetriasIntermitentes(new[] { Intermitente("a", 0, 10), Intermitente("b", 1, 90) });
+            map.SetNewLegendaTelemetriaIntermitente(Device("a"), BlueToRed);
+
+            var draws = Render(map);
+            Assert.Equal(new[] { Blue, Red }, Colours(draws));
+            Assert.All(draws, d => Assert.Equal(GL.LINES, d.Mode));
+        }
+
+        [Fact]
+        public void AtualizarTelemetriasResumidas_OnePolygonADevice_KeepsTheLayersLegendAndSensor()
+        {
+            var map = NewMap();
+            map.AtualizarTelemetriasResumidas(new[] { Resumida("a", 0, 10), Resumida("b", 1, 90) });
+            map.SetNewLegendaTelemetriaContinuaResumida(Device("a"), BlueToRed);
+            map.SetNewSensorIndexTelemetriaContinuaResumida(new ColecaoTelemetriaContinuaResumida { Identidade = Device("a"), Telemetrias = { Resumida("a", 0, 10) } }, Speed);
+
+            map.AtualizarTelemetriasResumidas(new[] { Resumida("a", 0, 10), Resumida("b", 1, 90) });
+
+            Assert.Equal(new[] { Red, Blue }, Colours(Render(map)));
+        }
+
+        [Fact]
+        public void Bandeiras_AFlagAtEachRecord_InPlaceOfThoseBefore()
+        {
+            var map = NewMap();
+            map.CriarBandeiras(new ColecaoApontamentoAlarmeResumido { Identidade = Device("a"), Alarmes = { Alarme("a", 0, 10), Alarme("a", 1, 90) } });
+            Assert.Equal(new[] { Red, Red }, Colours(Render(map)));
+
+            map.AddToBandeiras(Alarme("a", 2, 10));
+            Assert.Equal(3, Render(map).Count);
+
+            map.CriarBandeiras(new ColecaoApontamentoAlarmeResumido { Identidade = Device("a"), Alarmes = { Alarme("a", 3, 10) } });
+            var flag = Assert.Single(Render(map));
+            Assert.Equal(GL.POINTS, flag.Mode);
+        }
     }
 }
