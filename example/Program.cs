@@ -47,7 +47,7 @@ var tractor = new IdentidadeDispositivo("tractor-1");
 map.AddVehicle(new DispositivoTrabalhando
 {
     Identidade = tractor,
-    Status = { StatusSensorPosicao = { Posicao = new Position2D(-21.99995, -46.99997), Heading = 180 } }
+    Status = { StatusSensorPosicao = { Posicao = new Position2D(-21.99995, -46.99997), Heading = 0 } }
 });
 map.CreateVehicleImplement(new Controlador
 {

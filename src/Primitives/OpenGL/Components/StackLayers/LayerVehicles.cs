@@ -104,7 +104,7 @@ namespace Solribex.Presentation.View.Components.Primitives.OpenGL.Components.Sta
 
         /// <summary>
         /// Hands each visible vehicle, its sections and, for the selected one with floor lines on,
-        /// its sections' track lines to draw, in metres.
+        /// the track line under each section to draw, in metres.
         /// </summary>
         public void Draw(Func<Position2D, Point2D> toMetres, Action<int, Point2D[], Paint> draw)
         {
@@ -123,10 +123,10 @@ namespace Solribex.Presentation.View.Components.Primitives.OpenGL.Components.Sta
                     {
                         double front = -implement.Deslocamento, back = front - implement.SectionLength;
                         double centre = implement.SectionOffsets[i], half = implement.SectionWidths[i] / 2;
-                        draw(GL.TRIANGLE_FAN, new[] { At(front, centre - half), At(front, centre + half), At(back, centre + half), At(back, centre - half) },
-                             implement.SectionStatus[i] ? SectionOnPaint : SectionOffPaint);
                         if (floorLines && vehicle == SelectedVehicle)
                             draw(GL.LINES, new[] { At(front + FloorLineReach, centre), At(back - FloorLineReach, centre) }, FloorLinePaint);
+                        draw(GL.TRIANGLE_FAN, new[] { At(front, centre - half), At(front, centre + half), At(back, centre + half), At(back, centre - half) },
+                             implement.SectionStatus[i] ? SectionOnPaint : SectionOffPaint);
                     }
             }
         }
