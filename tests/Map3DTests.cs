@@ -53,10 +53,11 @@ namespace Tests
         {
             var map3D = NewMap3D();
             // The origin's depth from the camera is the projectionView's last entry: the camera's distance.
-            Assert.EndsWith("M44:10} })", ProjectionView(map3D));
+            float Distance() => float.Parse(ProjectionView(map3D).Split("M44:")[1].Split('}')[0], System.Globalization.CultureInfo.InvariantCulture);
+            Assert.Equal(10, Distance(), 4);
 
             map3D.OnZoom(0.5f);
-            Assert.EndsWith("M44:5} })", ProjectionView(map3D));
+            Assert.Equal(5, Distance(), 4);
         }
 
         [Fact]

@@ -75,6 +75,10 @@ namespace Tests
 
             map.AddToTelemetriaContinuaPorSecao(new[] { Continua("a", 4, 90) });
             Assert.Equal(new[] { Blue, Red, Red, Blue, Red }, Colours(Render(map)));
+
+            // A first telemetry without sections adds nothing of its own and does not stop the rest.
+            map.AddToTelemetriaContinuaPorSecao(new[] { new TelemetriaContinuaGeometria { Identidade = Of("a") }, Continua("a", 5, 10) });
+            Assert.Equal(new[] { Blue, Red, Red, Blue, Red, Blue }, Colours(Render(map)));
         }
 
         [Fact]
@@ -134,6 +138,7 @@ namespace Tests
             var map = NewMap();
             map.CriarTelemetriaContinuaResumida(new ColecaoTelemetriaContinuaResumida { Identidade = Device("a"), IdentidadeSensor = Speed, Legenda = BlueToRed, Telemetrias = { Resumida("a", 0, 10), Resumida("a", 1, 90) } });
             map.AddTelemetriaContinuaResumida(new[] { Resumida("a", 2, 90) });
+            map.AddTelemetriaContinuaResumida(new TelemetriaContinuaResumidaGeometria[0]);
 
             Assert.Equal(new[] { Red, Blue, Blue }, Colours(Render(map)));
         }

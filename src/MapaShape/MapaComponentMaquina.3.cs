@@ -79,8 +79,8 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             var x = telemetriaContinuaResumida as TelemetriaContinuaResumidaGeometria[] ?? telemetriaContinuaResumida.ToArray();
             var idendidades = x.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
             // Every item must belong to the same applying device, compared by its string form, and
-            // that device must already have a layer. Otherwise the whole batch is ignored.
-            if (idendidades.Any(id => id.ToString() != idendidades[0].ToString()) 
+            // that device must already have a layer. Otherwise, or for an empty batch, the whole batch is ignored.
+            if (idendidades.Length == 0 || idendidades.Any(id => id.ToString() != idendidades[0].ToString()) 
                 || !TelemetriaContinuaResumidaLayerPolygonResumidoIndexDictionary.ContainsKey(idendidades[0]))
                 return;
 

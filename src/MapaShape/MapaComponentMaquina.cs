@@ -148,9 +148,13 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                                                               .ToArray());
 
             // Reaching this point means the batch is non-empty and belongs to one device. The
-            // first point of the first section seeds the reference position if none is set.
-            var pt = polygons[0][0].GeoPolyLine2D.Points;
-            UpdateReferencePositionIfNull(pt[0]);
+            // first point of the first section seeds the reference position if none is set; a
+            // first telemetry without sections skips this, as in CriarTelemetriaContinuaPorSecao.
+            if (polygons[0].Length > 0)
+            {
+                var pt = polygons[0][0].GeoPolyLine2D.Points;
+                UpdateReferencePositionIfNull(pt[0]);
+            }
 
             LayerPrimitiveKdTree.AddToLayerKdTreePolygonosTelemetriaSecao(
                 TelemetriaContinuaLayerPolygonIndexDictionary[idendidades[0]],
