@@ -36,7 +36,6 @@ namespace Solribex.Presentation.View.Components.Maquina
 
         public Map3D()
         {
-            var pointeStr = Vehicle?.Status.StatusSensorPosicao.Posicao;
             loader = new ResourceLoader();
         }
 

@@ -98,7 +98,6 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
 
             var colecaoPontos = new Collection<Position2D[]>(telemetrias.Select(t => t.Geometria.ToArray()).ToArray());
             var colecaoSensors = new Collection<Sensors>(telemetrias.Select(x => new Sensors(x.ColecaoValorSensor.Select(y => y.Valor))).ToArray());
-            var radius = LayerPrimitiveKdTree.LayerPontosArray[0].PointRadius;
             // Unlike CriarTelemetriaPontualResumida there is no empty check here. The first
             // reading must have at least one point, or this throws.
             UpdateReferencePositionIfNull(colecaoPontos[0][0]);

@@ -7,7 +7,6 @@ using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitent
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasIntermitenteResumida;
 using Solribex.Maquina.Cadastro.DominioOperacao.Mensagens.TelemetriasPontualResumida;
 using Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados;
-using Solribex.Presentation.View.Components.MapaShape.Layers.KDTree;
 using Solribex.Validation;
 
 namespace Solribex.Presentation.View.Components.Maquina.MapaShape
@@ -40,7 +39,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                 }
             }
 
-            ((LayerKdTreeShapes)LayerPrimitiveKdTree.LayerPontosArray[propLayerIndex]).SensorIndex = SensorIndex;
+            LayerPrimitiveKdTree.LayerPontosArray[propLayerIndex].SensorIndex = SensorIndex;
             // Requested only after the index is stored, so the next draw already uses the new
             // sensor.
             InvalidateDraw();
@@ -65,7 +64,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                 }
             }
 
-            ((LayerKdTreeShapes)LayerPrimitiveKdTree.LayerPolyLine[propLayerIndex]).SensorIndex = SensorIndex;
+            LayerPrimitiveKdTree.LayerPolyLine[propLayerIndex].SensorIndex = SensorIndex;
             InvalidateDraw();
         }
 
@@ -89,7 +88,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                 }
             }
 
-            ((LayerKdTreeShapes)LayerPrimitiveKdTree.LayerPolylineArray[propLayerIndex]).SensorIndex = SensorIndex;
+            LayerPrimitiveKdTree.LayerPolylineArray[propLayerIndex].SensorIndex = SensorIndex;
             InvalidateDraw();
         }
 
@@ -121,7 +120,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                 }
             }
 
-            ((LayerKdTreeShapes)LayerPrimitiveKdTree.LayerPolygono[propLayerIndex]).SensorIndex = SensorIndex;
+            LayerPrimitiveKdTree.LayerPolygono[propLayerIndex].SensorIndex = SensorIndex;
             InvalidateDraw();
         }
 
@@ -146,7 +145,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                 }
             }
 
-            ((LayerKdTreeShapes)LayerPrimitiveKdTree.LayerPolygonResumido[propLayerIndex]).SensorIndex = SensorIndex;
+            LayerPrimitiveKdTree.LayerPolygonResumido[propLayerIndex].SensorIndex = SensorIndex;
             InvalidateDraw();
         }
     }

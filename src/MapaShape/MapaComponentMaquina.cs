@@ -58,8 +58,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             {
                 if (polygons[0].Length > 0)
                 {
-                    var pt = polygons[0][0].GeoPolyLine2D.Points;
-                    UpdateReferencePositionIfNull(pt[0]);
+                    UpdateReferencePositionIfNull(polygons[0][0].GeoPolyLine2D.Points[0]);
                 }
             }
 
@@ -152,8 +151,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             // first telemetry without sections skips this, as in CriarTelemetriaContinuaPorSecao.
             if (polygons[0].Length > 0)
             {
-                var pt = polygons[0][0].GeoPolyLine2D.Points;
-                UpdateReferencePositionIfNull(pt[0]);
+                UpdateReferencePositionIfNull(polygons[0][0].GeoPolyLine2D.Points[0]);
             }
 
             LayerPrimitiveKdTree.AddToLayerKdTreePolygonosTelemetriaSecao(
@@ -249,8 +247,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                                                                  .ToArray());
 
             // The batch is known to be non-empty here, so the first position always exists.
-            var pt = positions[0];
-            UpdateReferencePositionIfNull(pt);
+            UpdateReferencePositionIfNull(positions[0]);
 
             LayerPrimitiveKdTree.AddToLayerApontamentoAlarmeResumidoKdTreePontos(TelemetriaPontualLayerPontosIndexDictionary[idendidades[0]],
                 positions, valores);
