@@ -127,9 +127,9 @@ namespace Solribex.Presentation.View.Components.Maquina
         public override void OnDrag(float dx, float dy)
         {
             // Drag scale: 100 units of drag turn the view by 1 radian.
-            var ref2 = 0.01f;
-            ax += dx * ref2;
-            ay += dy * ref2;
+            var dragScale = 0.01f;
+            ax += dx * dragScale;
+            ay += dy * dragScale;
 
             // Pitch is held between 0.05 and pi/2 radians, keeping the camera from dipping to or
             // below the ground and from passing over the top.

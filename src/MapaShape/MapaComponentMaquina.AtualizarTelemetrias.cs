@@ -29,11 +29,11 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             // A section with no readings gets a default ValorSensor, so every section keeps an
             // entry and its index i still matches its position in geobeans.
             var breakpoints = telemetriasArray.Select(x => x.Secoes.Select((a, i) => new Tuple<ValorSensor, int>((a.ColecaoValorSensor.Count > 0) ? a.ColecaoValorSensor.First() : new ValorSensor(), i)).ToArray()).ToArray();
-            var idendidades = telemetriasArray.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
+            var identidades = telemetriasArray.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
 
             // The first device is the master; the predicate passed on is true for every other
             // device, comparing identities by their ToString text.
-            var masterId = idendidades[0];
+            var masterId = identidades[0];
             this.AtualizarItensDesenho(
                 geobeans,
                 valoresTelemetrias,
@@ -55,9 +55,9 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             var breakpoints = telemetriasArray.Select(x => x.ColecaoValorSensor.Select(
                 (a, i) => new Tuple<ValorSensor, int>(a, i)
                 ).ToArray()).ToArray();
-            var idendidades = telemetriasArray.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
+            var identidades = telemetriasArray.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
 
-            var masterId = idendidades[0];
+            var masterId = identidades[0];
             this.AtualizarItensDesenho(
                 geobeans,
                 valoresTelemetrias,
@@ -79,9 +79,9 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             var breakpoints = telemetriasArray.Select(x => x.MediaSensoresSecao.Select(
                 (a, i) => new Tuple<ValorSensor, int>(a, i)
                 ).ToArray()).ToArray();
-            var idendidades = telemetriasArray.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
+            var identidades = telemetriasArray.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
 
-            var masterId = idendidades[0];
+            var masterId = identidades[0];
             this.AtualizarItensDesenho(
                 geobeans,
                 valoresTelemetrias,
@@ -106,9 +106,9 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             var breakpoints = telemetriasArray.Select(x => x.MediaSensoresSecao.Select(
                 (a, i) => new Tuple<ValorSensor, int>(a, i)
                 ).ToArray()).ToArray();
-            var idendidades = telemetriasArray.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
+            var identidades = telemetriasArray.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
 
-            var masterId = idendidades[0];
+            var masterId = identidades[0];
             this.AtualizarItensDesenho(
                 geobeans,
                 valoresTelemetrias,

@@ -46,12 +46,12 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                 // It stays 0 when the collection is empty or no sensor matches IdentidadeSensor.
                 // For example, if the sensor sits at position 2, index 2 is drawn.
                 var sensorData = colecaoTelemetriasContinuaResumida.Telemetrias[0].MediaSensoresSecao.Select((a, i) => new Tuple<ValorSensor, int>(a, i));
-                foreach (var (item1, item2) in sensorData)
+                foreach (var (valorSensor, position) in sensorData)
                 {
-                    if (item1.IdentidadeSensor != colecaoTelemetriasContinuaResumida.IdentidadeSensor)
+                    if (valorSensor.IdentidadeSensor != colecaoTelemetriasContinuaResumida.IdentidadeSensor)
                         continue;
 
-                    sensorIndex = item2;
+                    sensorIndex = position;
                     break;
                 }
             }
@@ -76,25 +76,25 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             if (telemetriaContinuaResumida == null || LayerPrimitiveKdTree.LayerPolygonResumido.Count == 0)
                 return;
 
-            var x = telemetriaContinuaResumida as TelemetriaContinuaResumidaGeometria[] ?? telemetriaContinuaResumida.ToArray();
-            var idendidades = x.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
+            var telemetrias = telemetriaContinuaResumida as TelemetriaContinuaResumidaGeometria[] ?? telemetriaContinuaResumida.ToArray();
+            var identidades = telemetrias.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
             // Every item must belong to the same applying device, compared by its string form, and
             // that device must already have a layer. Otherwise, or for an empty batch, the whole batch is ignored.
-            if (idendidades.Length == 0 || idendidades.Any(id => id.ToString() != idendidades[0].ToString()) 
-                || !TelemetriaContinuaResumidaLayerPolygonResumidoIndexDictionary.ContainsKey(idendidades[0]))
+            if (identidades.Length == 0 || identidades.Any(id => id.ToString() != identidades[0].ToString()) 
+                || !TelemetriaContinuaResumidaLayerPolygonResumidoIndexDictionary.ContainsKey(identidades[0]))
                 return;
 
-            var polygons = new Collection<Mathematics.Model.Geographic.GeoPolygon2D>(x.Select(t =>
+            var polygons = new Collection<Mathematics.Model.Geographic.GeoPolygon2D>(telemetrias.Select(t =>
             {
                 var geometria = t.Geometria;
                 // A new polygon is built from a local copy of the geometry because the constructor
                 // takes the polyline by ref.
                 return new Mathematics.Model.Geographic.GeoPolygon2D(ref geometria.GeoPolyLine2D);
             }).ToArray());
-            var sensors = new Collection<Relatorio.Sensors>(x.Select(t => new Relatorio.Sensors(t.MediaSensoresSecao.Select(y => y.Valor))).ToArray());
+            var sensors = new Collection<Relatorio.Sensors>(telemetrias.Select(t => new Relatorio.Sensors(t.MediaSensoresSecao.Select(y => y.Valor))).ToArray());
 
             // The index lookup is certain to succeed because ContainsKey was checked above.
-            var index = TelemetriaContinuaResumidaLayerPolygonResumidoIndexDictionary[idendidades[0]];
+            var index = TelemetriaContinuaResumidaLayerPolygonResumidoIndexDictionary[identidades[0]];
 
             UpdateReferencePositionIfNull(polygons[0].GeoPolyLine2D.Points[0]);
 
@@ -295,12 +295,12 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             {
                 var sensorData = apontamentoAlarme.Alarmes[0].ColecaoValorSensor.Select((a, i) => new Tuple<ValorSensor, int>(a, i));
 
-                foreach (var (item1, item2) in sensorData)
+                foreach (var (valorSensor, position) in sensorData)
                 {
-                    if (item1.IdentidadeSensor != identidadeSensor)
+                    if (valorSensor.IdentidadeSensor != identidadeSensor)
                         continue;
 
-                    sensorIndex = item2;
+                    sensorIndex = position;
                     break;
                 }
             }
@@ -326,12 +326,12 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             if (colecaoTelemetriasPontual.Telemetrias.Any())
             {
                 var sensorData = colecaoTelemetriasPontual.Telemetrias[0].ColecaoValorSensor.Select((a, i) => new Tuple<ValorSensor, int>(a, i));
-                foreach (var (item1, item2) in sensorData)
+                foreach (var (valorSensor, position) in sensorData)
                 {
-                    if (item1.IdentidadeSensor != identidadeSensor)
+                    if (valorSensor.IdentidadeSensor != identidadeSensor)
                         continue;
 
-                    sensorIndex = item2;
+                    sensorIndex = position;
                     break;
                 }
             }

@@ -88,12 +88,12 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
 
             // Materialized once so the enumerable is not enumerated again by each query below.
             var telemetrias = telemetriasPontualResumida as TelemetriaPontualResumida[] ?? telemetriasPontualResumida.ToArray();
-            var idendidades = telemetrias.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
+            var identidades = telemetrias.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
 
             // Identities are compared by their ToString form, so two instances that print the same
             // count as one device. An empty input returns here, which keeps the [0] indexing below
             // in range.
-            if (idendidades.Length == 0 || idendidades.Any(id => id.ToString() != idendidades[0].ToString()) || !TelemetriaPontualResumidaLayerPontosArrayIndexDictionary.ContainsKey(idendidades[0]))
+            if (identidades.Length == 0 || identidades.Any(id => id.ToString() != identidades[0].ToString()) || !TelemetriaPontualResumidaLayerPontosArrayIndexDictionary.ContainsKey(identidades[0]))
                 return;
 
             var colecaoPontos = new Collection<Position2D[]>(telemetrias.Select(t => t.Geometria.ToArray()).ToArray());
@@ -103,7 +103,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             UpdateReferencePositionIfNull(colecaoPontos[0][0]);
 
             LayerPrimitiveKdTree.AddToLayerTelemetriaKdTreePontosArray(
-                                TelemetriaPontualResumidaLayerPontosArrayIndexDictionary[idendidades[0]], colecaoPontos, colecaoSensors);
+                                TelemetriaPontualResumidaLayerPontosArrayIndexDictionary[identidades[0]], colecaoPontos, colecaoSensors);
             // Update navigation if enabled
             if (NavigationMode)
             {
@@ -180,20 +180,20 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                 return;
 
             var telemetrias = telemetriaIntermitenteResumida as TelemetriaIntermitenteResumida[] ?? telemetriaIntermitenteResumida.ToArray();
-            var idendidades = telemetrias.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
+            var identidades = telemetrias.Select(t => t.Identidade.IdentidadeDispositivoAplicando).ToArray();
 
-            if (idendidades.Length == 0 || idendidades.Any(id => id.ToString() != idendidades[0].ToString()) || !TelemetriaIntermitenteResumidaLayerPolylineArrayIndexDictionary.ContainsKey(idendidades[0]))
+            if (identidades.Length == 0 || identidades.Any(id => id.ToString() != identidades[0].ToString()) || !TelemetriaIntermitenteResumidaLayerPolylineArrayIndexDictionary.ContainsKey(identidades[0]))
                 return;
 
-            var colecaoPonytos = new Collection<GeoPolyLine2D[]>(telemetrias.Select(t => t.Geometria.Select(p => p.ToPolyline()).ToArray()).ToArray());
+            var colecaoPolyLine = new Collection<GeoPolyLine2D[]>(telemetrias.Select(t => t.Geometria.Select(p => p.ToPolyline()).ToArray()).ToArray());
             var colecaoSensors = new Collection<Sensors>(telemetrias.Select(x => new Sensors(x.ColecaoValorSensor.Select(y => y.Valor))).ToArray());
             
             // Indexes the first reading, then its first polyline, then its first point. This
             // throws if either of the first two is empty.
-            UpdateReferencePositionIfNull(colecaoPonytos[0][0][0]);
+            UpdateReferencePositionIfNull(colecaoPolyLine[0][0][0]);
 
             LayerPrimitiveKdTree.AddToLayerTelemetriaKdTreePolylineArray(
-                                TelemetriaIntermitenteResumidaLayerPolylineArrayIndexDictionary[idendidades[0]], colecaoPonytos, colecaoSensors);
+                                TelemetriaIntermitenteResumidaLayerPolylineArrayIndexDictionary[identidades[0]], colecaoPolyLine, colecaoSensors);
             // Update navigation if enabled
             if (NavigationMode)
             {

@@ -20,11 +20,11 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                 return;
             // Position of this set's layer in LayerPontosArray, registered under the set's
             // identity.
-            int propLayerIndex = TelemetriaPontualResumidaLayerPontosArrayIndexDictionary[colecaoTelemetriasPontualResumida.Identidade];
+            int layerIndex = TelemetriaPontualResumidaLayerPontosArrayIndexDictionary[colecaoTelemetriasPontualResumida.Identidade];
 
             // Stays 0 when the set has no telemetries or the sensor is not in the list, so the
             // layer falls back to the first position instead of keeping the previous choice.
-            int SensorIndex = 0;
+            int sensorIndex = 0;
             // The position is read from the first telemetry only and applied to the whole set, so
             // every telemetry is taken to list its sensor values in that same order.
             if (colecaoTelemetriasPontualResumida.Telemetrias.Any()) {
@@ -34,12 +34,12 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                     // Only the first match counts. If the same sensor appears twice, the earlier
                     // position wins.
                     if (telemetriaSensor.Item1.IdentidadeSensor != identidadeSensor) continue;
-                    SensorIndex = telemetriaSensor.Item2;
+                    sensorIndex = telemetriaSensor.Item2;
                     break;
                 }
             }
 
-            LayerPrimitiveKdTree.LayerPontosArray[propLayerIndex].SensorIndex = SensorIndex;
+            LayerPrimitiveKdTree.LayerPontosArray[layerIndex].SensorIndex = sensorIndex;
             // Requested only after the index is stored, so the next draw already uses the new
             // sensor.
             InvalidateDraw();
@@ -51,20 +51,20 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             // missing entry returns without redraw.
             if (!TelemetriaIntermitenteLayerPolylineIndexDictionary.ContainsKey(colecaoTelemetriasIntermitente.Identidade))
                 return;
-            int propLayerIndex = TelemetriaIntermitenteLayerPolylineIndexDictionary[colecaoTelemetriasIntermitente.Identidade];
+            int layerIndex = TelemetriaIntermitenteLayerPolylineIndexDictionary[colecaoTelemetriasIntermitente.Identidade];
 
-            int SensorIndex = 0;
+            int sensorIndex = 0;
             if (colecaoTelemetriasIntermitente.Telemetrias.Any()) {
                 IEnumerable<Tuple<Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados.ValorSensor, int>> telemetriaSensors =
                     colecaoTelemetriasIntermitente.Telemetrias[0].ColecaoValorSensor.Select((valor, i) => new Tuple<Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados.ValorSensor, int>(valor, i));
                 foreach (Tuple<Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados.ValorSensor, int> telemetriaSensor in telemetriaSensors) {
                     if (telemetriaSensor.Item1.IdentidadeSensor != identidadeSensor) continue;
-                    SensorIndex = telemetriaSensor.Item2;
+                    sensorIndex = telemetriaSensor.Item2;
                     break;
                 }
             }
 
-            LayerPrimitiveKdTree.LayerPolyLine[propLayerIndex].SensorIndex = SensorIndex;
+            LayerPrimitiveKdTree.LayerPolyLine[layerIndex].SensorIndex = sensorIndex;
             InvalidateDraw();
         }
 
@@ -74,21 +74,21 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             // LayerPolylineArray.
             if (!TelemetriaIntermitenteResumidaLayerPolylineArrayIndexDictionary.ContainsKey(colecaoTelemetriasIntermitenteResumida.Identidade))
                 return;
-            int propLayerIndex = TelemetriaIntermitenteResumidaLayerPolylineArrayIndexDictionary[colecaoTelemetriasIntermitenteResumida.Identidade];
+            int layerIndex = TelemetriaIntermitenteResumidaLayerPolylineArrayIndexDictionary[colecaoTelemetriasIntermitenteResumida.Identidade];
 
-            int SensorIndex = 0;
+            int sensorIndex = 0;
             // As in the other variants, an empty set or an absent sensor leaves the index at 0.
             if (colecaoTelemetriasIntermitenteResumida.Telemetrias.Any()) {
                 IEnumerable<Tuple<Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados.ValorSensor, int>> telemetriaSensors =
                     colecaoTelemetriasIntermitenteResumida.Telemetrias[0].ColecaoValorSensor.Select((valor, i) => new Tuple<Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados.ValorSensor, int>(valor, i));
                 foreach (Tuple<Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados.ValorSensor, int> telemetriaSensor in telemetriaSensors) {
                     if (telemetriaSensor.Item1.IdentidadeSensor != identidadeSensor) continue;
-                    SensorIndex = telemetriaSensor.Item2;
+                    sensorIndex = telemetriaSensor.Item2;
                     break;
                 }
             }
 
-            LayerPrimitiveKdTree.LayerPolylineArray[propLayerIndex].SensorIndex = SensorIndex;
+            LayerPrimitiveKdTree.LayerPolylineArray[layerIndex].SensorIndex = sensorIndex;
             InvalidateDraw();
         }
 
@@ -98,9 +98,9 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             // that index is applied to LayerPolygono below.
             if (!TelemetriaContinuaLayerPolygonIndexDictionary.ContainsKey(colecaoTelemetriasContinua.Identidade))
                 return;
-            int propLayerIndex = TelemetriaContinuaLayerPolygonIndexDictionary[colecaoTelemetriasContinua.Identidade];
+            int layerIndex = TelemetriaContinuaLayerPolygonIndexDictionary[colecaoTelemetriasContinua.Identidade];
 
-            int SensorIndex = 0;
+            int sensorIndex = 0;
             if (colecaoTelemetriasContinua.Telemetrias.Any()) {
                 IEnumerable<Tuple<ValorSensor, int>> telemetriaSensors;
                 // With LegendaSecao set, the index found is a section position, not a sensor
@@ -115,12 +115,12 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                         colecaoTelemetriasContinua.Telemetrias[0].MediaSensoresSecao.Select((valor, i) => new Tuple<ValorSensor, int>(valor, i));
                 foreach (Tuple<ValorSensor, int> telemetriaSensor in telemetriaSensors) {
                     if (telemetriaSensor.Item1.IdentidadeSensor != identidadeSensor) continue;
-                    SensorIndex = telemetriaSensor.Item2;
+                    sensorIndex = telemetriaSensor.Item2;
                     break;
                 }
             }
 
-            LayerPrimitiveKdTree.LayerPolygono[propLayerIndex].SensorIndex = SensorIndex;
+            LayerPrimitiveKdTree.LayerPolygono[layerIndex].SensorIndex = sensorIndex;
             InvalidateDraw();
         }
 
@@ -130,9 +130,9 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             // LayerPolygonResumido.
             if (!TelemetriaContinuaResumidaLayerPolygonResumidoIndexDictionary.ContainsKey(colecaoTelemetriasContinuaResumida.Identidade))
                 return;
-            int propLayerIndex = TelemetriaContinuaResumidaLayerPolygonResumidoIndexDictionary[colecaoTelemetriasContinuaResumida.Identidade];
+            int layerIndex = TelemetriaContinuaResumidaLayerPolygonResumidoIndexDictionary[colecaoTelemetriasContinuaResumida.Identidade];
 
-            int SensorIndex = 0;
+            int sensorIndex = 0;
             if (colecaoTelemetriasContinuaResumida.Telemetrias.Any()) {
                 // Summarised continuous sets are always matched against MediaSensoresSecao. The
                 // section mode is not used for them.
@@ -140,12 +140,12 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                     colecaoTelemetriasContinuaResumida.Telemetrias[0].MediaSensoresSecao.Select((valor, i) => new Tuple<Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados.ValorSensor, int>(valor, i));
                 foreach (Tuple<Solribex.Maquina.Mensagens.ModuloControlador.Sensores.Dados.ValorSensor, int> telemetriaSensor in telemetriaSensors) {
                     if (telemetriaSensor.Item1.IdentidadeSensor != identidadeSensor) continue;
-                    SensorIndex = telemetriaSensor.Item2;
+                    sensorIndex = telemetriaSensor.Item2;
                     break;
                 }
             }
 
-            LayerPrimitiveKdTree.LayerPolygonResumido[propLayerIndex].SensorIndex = SensorIndex;
+            LayerPrimitiveKdTree.LayerPolygonResumido[layerIndex].SensorIndex = sensorIndex;
             InvalidateDraw();
         }
     }

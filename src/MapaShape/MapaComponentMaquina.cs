@@ -64,7 +64,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
 
             // The sensor index handed to the layer defaults to 0. It stays 0 when no section of
             // the first telemetry reports the selected sensor as its first value.
-            int maxIndex = 0;
+            int sensorIndex = 0;
             if (colecaoTelemetriaContinuaPorSecao.Telemetrias.Any())
             {
                 // Only the first telemetry is inspected, and only the first sensor value of each
@@ -72,17 +72,17 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                 // index stays aligned with the section position. For example, if sections 0 and 1
                 // start with other sensors and section 2 starts with the selected one, the index
                 // becomes 2.
-                var z = colecaoTelemetriaContinuaPorSecao.Telemetrias[0].Secoes
+                var firstValues = colecaoTelemetriaContinuaPorSecao.Telemetrias[0].Secoes
                                                          .Select((a, i) => new Tuple<ValorSensor, int>(
                                                                      a.ColecaoValorSensor.Count > 0
                                                                          ? a.ColecaoValorSensor.First()
                                                                          : new ValorSensor(), i));
-                foreach (var e in z)
+                foreach (var firstValue in firstValues)
                 {
-                    if (e.Item1.IdentidadeSensor != colecaoTelemetriaContinuaPorSecao.IdentidadeSensor)
+                    if (firstValue.Item1.IdentidadeSensor != colecaoTelemetriaContinuaPorSecao.IdentidadeSensor)
                         continue;
 
-                    maxIndex = e.Item2;
+                    sensorIndex = firstValue.Item2;
 
                     // The first matching section wins, so later sections with the same sensor
                     // never change the index.
@@ -94,7 +94,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
                                                                           valueSensors,
                                                                           status,
                                                                           colecaoTelemetriaContinuaPorSecao.Visivel,
-                                                                          maxIndex,
+                                                                          sensorIndex,
                                                                           colecaoTelemetriaContinuaPorSecao.Legenda,
                                                                           idLayer);
 
@@ -121,18 +121,18 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
 
             var telemetriaContinuaGeometrias
                 = telemetriasContinuas as TelemetriaContinuaGeometria[] ?? telemetriasContinuas.ToArray();
-            var idendidades = telemetriaContinuaGeometrias.Select(t => t.Identidade.IdentidadeDispositivoAplicando)
+            var identidades = telemetriaContinuaGeometrias.Select(t => t.Identidade.IdentidadeDispositivoAplicando)
                                                           .ToArray();
 
-            // Despite its name, this flag is true when at least one geometry belongs to a
+            // This flag is true when at least one geometry belongs to a
             // different applying device than the first one. A mixed batch is rejected as a whole
             // rather than split across layers.
-            bool isSameIdentity = idendidades.Any(id => id != idendidades[0]);
+            bool hasOtherIdentity = identidades.Any(id => id != identidades[0]);
 
 
             // Appending needs an existing layer for this device. Batches that are empty, mixed or
             // for a device without a registered layer are dropped silently and nothing is redrawn.
-            if (idendidades.Length == 0 || isSameIdentity || !TelemetriaContinuaLayerPolygonIndexDictionary.ContainsKey(idendidades[0]))
+            if (identidades.Length == 0 || hasOtherIdentity || !TelemetriaContinuaLayerPolygonIndexDictionary.ContainsKey(identidades[0]))
                 return;
 
             Collection<GeoPolygon2D[]> polygons = new Collection<GeoPolygon2D[]>(
@@ -155,7 +155,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             }
 
             LayerPrimitiveKdTree.AddToLayerKdTreePolygonosTelemetriaSecao(
-                TelemetriaContinuaLayerPolygonIndexDictionary[idendidades[0]],
+                TelemetriaContinuaLayerPolygonIndexDictionary[identidades[0]],
                 polygons, valueSensors, status);
 
             if (NavigationMode)
@@ -229,14 +229,14 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
 
             var apontamentoAlarmeResumidos
                 = apontamentoAlarmesResumido as ApontamentoAlarmeResumido[] ?? apontamentoAlarmesResumido.ToArray();
-            var idendidades = apontamentoAlarmeResumidos.Select(t => t.Identidade.IdentidadeDispositivoAplicando)
+            var identidades = apontamentoAlarmeResumidos.Select(t => t.Identidade.IdentidadeDispositivoAplicando)
                                                         .ToArray();
 
-            bool isSameIdentity = idendidades.Any(id => id != idendidades[0]);
+            bool hasOtherIdentity = identidades.Any(id => id != identidades[0]);
 
 
             // Mixed-device or empty batches, or a device without a point layer, are ignored.
-            if (idendidades.Length == 0 || isSameIdentity || !TelemetriaPontualLayerPontosIndexDictionary.ContainsKey(idendidades[0]))
+            if (identidades.Length == 0 || hasOtherIdentity || !TelemetriaPontualLayerPontosIndexDictionary.ContainsKey(identidades[0]))
                 return;
 
             Collection<Position2D> positions =
@@ -249,7 +249,7 @@ namespace Solribex.Presentation.View.Components.Maquina.MapaShape
             // The batch is known to be non-empty here, so the first position always exists.
             UpdateReferencePositionIfNull(positions[0]);
 
-            LayerPrimitiveKdTree.AddToLayerApontamentoAlarmeResumidoKdTreePontos(TelemetriaPontualLayerPontosIndexDictionary[idendidades[0]],
+            LayerPrimitiveKdTree.AddToLayerApontamentoAlarmeResumidoKdTreePontos(TelemetriaPontualLayerPontosIndexDictionary[identidades[0]],
                 positions, valores);
 
             if (NavigationMode)
